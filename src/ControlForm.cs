@@ -2050,7 +2050,15 @@ namespace Crawler
 
         private void LinkLabelSupportLinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            System.Diagnostics.Process.Start(linkLabelSupport.Text.ToString());
+            try
+            {
+                System.Diagnostics.Process.Start(linkLabelSupport.Text.ToString());
+            }
+            catch (System.ComponentModel.Win32Exception)
+            {
+                // Mono on Linux (6.6 and later) no longer hands an address to the desktop's opener itself
+                System.Diagnostics.Process.Start("xdg-open", linkLabelSupport.Text.ToString());
+            }
         }
 
     }

@@ -120,6 +120,26 @@ namespace Crawler.Tests
         }
 
         [Fact]
+        public void SupportLink_HandsItsAddressToTheDesktopOpener()
+        {
+            Reset();
+            string opened = Path.Combine(Files, "opened.txt");
+            string browser = Path.Combine(Files, "browser.sh"); // xdg-open hands the address to $BROWSER
+            File.WriteAllText(browser, "#!/bin/sh\necho \"$1\" > \"" + opened + "\"\n");
+            System.Diagnostics.Process.Start("chmod", "+x \"" + browser + "\"").WaitForExit();
+            System.Environment.SetEnvironmentVariable("BROWSER", browser);
+            ControlForm ctrl = StartControl();
+            LinkLabel link = Ctl<LinkLabel>(ctrl, "linkLabelSupport");
+
+            Call(ctrl, "LinkLabelSupportLinkClicked", link, new LinkLabelLinkClickedEventArgs(link.Links[0]));
+
+            Assert.True(Pump(() => File.Exists(opened) && File.ReadAllText(opened).Trim() != "", 30));
+            Assert.Equal(link.Text, File.ReadAllText(opened).Trim());
+            Assert.False(ctrl.IsDisposed);
+            ctrl.Dispose();
+        }
+
+        [Fact]
         public void Closing_RefusedWhileBrowseWindowsOpen_ElseClosesLog()
         {
             Reset(debug: true);
