@@ -10,12 +10,13 @@ here=$(cd "$(dirname "$0")" && pwd)
 run=/tmp/crawler-stubs
 mkdir -p "$run"
 
-running() { [ -f "$1" ] && kill -0 "$(cat "$1")" 2>/dev/null; }
+# running PIDFILE NAME: the process the pid file names is alive and is NAME
+running() { [ -f "$1" ] && [ "$(cat "/proc/$(cat "$1")/comm" 2>/dev/null)" = "$2" ]; }
 
-if ! running "$run/dnsmasq.pid"; then
+if ! running "$run/dnsmasq.pid" dnsmasq; then
     dnsmasq --no-resolv --no-hosts --addn-hosts="$here/hosts" --listen-address=127.0.0.1 \
         --bind-interfaces --user=root --pid-file="$run/dnsmasq.pid"
 fi
-if ! running "$run/nginx.pid"; then
+if ! running "$run/nginx.pid" nginx; then
     nginx -p "$here/" -c nginx.conf
 fi

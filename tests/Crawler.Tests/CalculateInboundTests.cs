@@ -93,6 +93,7 @@ namespace Crawler.Tests
             Write("g/a/m/gamma.test/T_gamma.test_EL_1_.txt", LinkRow(1, "http://gamma.test/", "http://beta.test/", "beta.test"));
             CalculateInbound dialog = Dialog("beta.test");
             Click(dialog, "buttonStartCalculate");
+            Assert.True(Pump(() => Ctl<Label>(dialog, "labelWhatHappens").Text.StartsWith("Start to read " + first), 30)); // held there
 
             using (Dialogs dialogs = new Dialogs())
             {
@@ -102,7 +103,9 @@ namespace Crawler.Tests
             }
             Assert.True(dialog.Visible);
             Click(dialog, "buttonStopCalculate");
-            File.WriteAllText(first, "header\n" + LinkRow(1, "http://alpha.test/", "http://beta.test/", "beta.test") + "\n");
+            string links = Path.Combine(Files, "links.tmp"); // written in by another process, as Mono keeps share modes per process
+            File.WriteAllText(links, "header\n" + LinkRow(1, "http://alpha.test/", "http://beta.test/", "beta.test") + "\n");
+            Assert.True(Process.Start("sh", "-c \"cat '" + links + "' > '" + first + "'\"").WaitForExit(30000));
 
             Assert.True(Pump(() => !dialog._bCalculateIsRunning, 30));
             Assert.Equal(new[] { "alpha.test" }, Read("b/e/t/beta.test/T_beta.test_InboundLinks.txt").Select(l => Fields(l)[3]));
