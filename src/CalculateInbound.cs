@@ -17,8 +17,8 @@ namespace Crawler
         public bool _bStopCalculate = false;
         private string siteToBeCalculated = "";
         /// <summary>
-        /// Read by FormClosing to refuse closing while set; cleared only at the normal end of
-        /// scanForInboundLinks.
+        /// Read by FormClosing to refuse closing while set; cleared when scanForInboundLinks ends,
+        /// normally or on an exception.
         /// </summary>
         public bool _bCalculateIsRunning = false;           // signal that the calculation is still running on background
         private ControlForm frmCtrl = null;
@@ -143,10 +143,10 @@ namespace Crawler
 
         void ButtonStopCalculateClick(object sender, EventArgs e)
         {
-            // Only asks the scan to stop; _bCalculateIsRunning is cleared by scanForInboundLinks
-            // once it reaches the end, so the form cannot close before then.
+            // Only asks the scan to stop; _bCalculateIsRunning is cleared and Start enabled again by
+            // scanForInboundLinks once it reaches the end, so neither a close nor a second scan can
+            // begin before then.
             _bStopCalculate = true;
-            buttonStartCalculate.Enabled = true;
             buttonStopCalculate.Enabled = false;
         }
         private void scanForInboundLinks()
@@ -172,8 +172,10 @@ namespace Crawler
             }
             catch (Exception ex)
             {
-                // On an exception the buttons and _bCalculateIsRunning are not reset, so Start
-                // stays disabled and the form refuses to close.
+                updateStopCalculateButton(false);
+                updateStartCalculateButton(true);
+                updateStartSitemap(true);
+                _bCalculateIsRunning = false;
                 Info.Dsp(ex.Message + "\r\n" + ex.StackTrace.ToString()+ "\r\n Root Folder " +Utils.sRootFolder, "Calculate Inbound Links", this, true);
             }
         }
@@ -283,6 +285,7 @@ namespace Crawler
             }
             catch (Exception ex)
             {
+                buttonSitemap.Enabled = true;
                 Info.Dsp(ex.Message + "\r\n" + ex.StackTrace.ToString(), "Calculate XML Site Map", this, true);
             }
         }
@@ -341,8 +344,8 @@ namespace Crawler
                 sb.Append("<loc>");
                 sb.Append("http://www.");
                 sb.Append(siteToBeCalculated);
-                sb.Append(sP.F);
-                sb.Append(sP.A);
+                sb.Append(System.Security.SecurityElement.Escape(sP.F));
+                sb.Append(System.Security.SecurityElement.Escape(sP.A));
                 sb.Append("</loc>\r\n");
                 sb.Append(sMidLastUpdate);
                 sb.Append("</url>");

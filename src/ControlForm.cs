@@ -22,7 +22,7 @@ namespace Crawler
         public volatile bool _bStopAll = false;
         public volatile int nTotalFormsRunning = 0;
         private string cmdLine = "";
-        private volatile bool isMutexCtrlOn = false;
+        [ThreadStatic] private static bool isMutexCtrlOn = false;
         public string s1 = "";
         public string sUserAgent = "";
         private string sSiteHeader = "B-SiteBaseName <V> D-DateLastVisit <V> C-LastCycleNo <V> I-IPAddress <V> H - Last HTTP response code <V> N - total detected pages <V> R - number of out links to specific domain sites <V> S - HTTP download Speed <V> L - last visited page no in pages file <V> TL - Total Out Links detected";
@@ -525,13 +525,14 @@ namespace Crawler
                 int nLine = 0;
                 string sLine = "";
                 FileInfo theSourceFile;
+                StreamReader aReader = null;
 
                 try
                 {
                     theSourceFile = new System.IO.FileInfo(sFilePath);
                     if (!theSourceFile.Exists) return;
 
-                    StreamReader aReader = new StreamReader(sFilePath);
+                    aReader = new StreamReader(sFilePath);
                     while (!aReader.EndOfStream)
                     {
                         sLine = aReader.ReadLine().Trim();
@@ -554,6 +555,7 @@ namespace Crawler
                 }
                 catch (Exception ex)
                 {
+                    if (aReader != null) aReader.Close();
                     throw new Exception("[ In File " + sFilePath + " Line " + nLine + " not ok: " + sLine + " ] " + ex.Message + " " + ex.StackTrace);
                 }
             }
@@ -571,12 +573,13 @@ namespace Crawler
                 int nLine = 0;
                 string sLine = "";
                 FileInfo theSourceFile;
+                StreamReader aReader = null;
                 try
                 {
                     theSourceFile = new System.IO.FileInfo(sFilePath);
                     if (!theSourceFile.Exists) return;
 
-                    StreamReader aReader = new StreamReader(sFilePath);
+                    aReader = new StreamReader(sFilePath);
                     while (!aReader.EndOfStream)
                     {
                         sLine = aReader.ReadLine().Trim();
@@ -596,6 +599,7 @@ namespace Crawler
                 }
                 catch (Exception ex)
                 {
+                    if (aReader != null) aReader.Close();
                     throw new Exception("[ In File " + sFilePath + " Line " + nLine + " not ok: " + sLine + " ] " + ex.Message + " " + ex.StackTrace);
                 }
             }
@@ -607,10 +611,11 @@ namespace Crawler
         }
         public void DDAppWriteText(Dictionary<string, structSites> dcObject, string sFilePath)
         {
+            StreamWriter OutputFile = null;
             try
             {
                 if (Utils.isProfilingOn) Utils.startProfiler(System.Reflection.MethodBase.GetCurrentMethod().Name);
-                StreamWriter OutputFile = new System.IO.StreamWriter(sFilePath);
+                OutputFile = new System.IO.StreamWriter(sFilePath);
 
                 string sLine = sSiteHeader;
                 OutputFile.WriteLine(sLine);
@@ -626,6 +631,7 @@ namespace Crawler
 
             finally
             {
+                if (OutputFile != null) OutputFile.Close();
                 if (Utils.isProfilingOn) Utils.stopProfiler(System.Reflection.MethodBase.GetCurrentMethod().Name);
             }
         }
@@ -770,7 +776,6 @@ namespace Crawler
                 if (nCycleNo == 0)
                 {
                     _bStopAll = true;
-                    return true;
                 }
 
                 String sNow = sCycleRestartTimeStamp;
@@ -1142,6 +1147,7 @@ namespace Crawler
                     aDataTableRow["FormNumber"] = "";
                     IPTable.Rows.Add(aDataTableRow);
                     aDataTableRow = null;
+                    nIPCheckOut--;
                 }
             }
             finally
@@ -1298,6 +1304,7 @@ namespace Crawler
                 {
                     sIPAddress = getIPAddressBySocketAll(strBaseName, nFormNumber, sDNSServerIP, 0);
                     if (sIPAddress != "-1") { nDNSErrorsCount = 0; return sIPAddress; }
+                    throw new Exception("No answer from DNS server " + sDNSServerIP);
                 }
                 catch (Exception ex2)
                 {

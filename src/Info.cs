@@ -45,6 +45,7 @@ namespace Crawler {
             // ShowDialog blocks until the window closes, so the text is logged only after the user
             // dismisses it.
             e.ShowDialog(owner);
+            e.Dispose();
 
             // This writes only while Utils.bDebug is on.
             Utils.logMsg(sCaption + "#" + sDsp);

@@ -2011,7 +2011,7 @@ namespace Crawler
                 if (nSlashPos != -1)
                 {
                     sPage = strFoundLink.Substring(nSlashPos + 1).Trim();
-                    if (sPage != "") sFolder = strFoundLink.Replace(sPage, ""); else sFolder = strFoundLink;
+                    if (sPage != "") sFolder = strFoundLink.Substring(0, nSlashPos + 1); else sFolder = strFoundLink;
                     if (sFolder.Substring(0, 1) != "/") sFolder = parentDrFolder + sFolder;
                     sFolder = calculateFolder(sFolder);
                 }
@@ -2210,7 +2210,7 @@ namespace Crawler
                         if (sURLToCheck.Length >= sLine.Length)
                         {
                             nPosFound = sURLToCheck.IndexOf(sLine);
-                            if (nPosFound != -1)
+                            if (nPosFound == 0)
                             {
                                 oReader.Close();
                                 oReader = null;
@@ -2226,7 +2226,7 @@ namespace Crawler
                         if (sURLToCheck.Length >= sLine.Length)
                         {
                             nPosFound = sURLToCheck.IndexOf(sLine);
-                            if (nPosFound != -1)
+                            if (nPosFound == 0)
                             {
                                 oReader.Close();
                                 oReader = null;
@@ -2660,7 +2660,11 @@ namespace Crawler
                                     if (nTryMutex == nSites && nSites > 0)
                                     {
                                         updateTextUrlBrowsed(bWithDebug, this.nFormNumber.ToString() + " / All remained sites are reserved");
-                                        if (!frmCtrl.bRestartBrowseAll) _shouldStopBrowse = true;
+                                        if (!frmCtrl.bRestartBrowseAll)
+                                        {
+                                            _shouldStopBrowse = true;
+                                            this.unlockMutex("PICK SITE", "ALL RESERVED");
+                                        }
                                         else
                                         {
                                             i += 1;
@@ -3031,11 +3035,12 @@ namespace Crawler
             {
                 if (Utils.isProfilingOn) Utils.startProfiler(System.Reflection.MethodBase.GetCurrentMethod().Name);
                 Socket s = null;
+                Socket sLocal = null;
                 try
                 {
                     System.Net.IPAddress ipA = System.Net.IPAddress.Parse(serverIP);
                     System.Net.IPEndPoint ipEnd = new System.Net.IPEndPoint(ipA, port);
-                    Socket sLocal = new System.Net.Sockets.Socket(ipEnd.AddressFamily, System.Net.Sockets.SocketType.Stream, System.Net.Sockets.ProtocolType.Tcp);
+                    sLocal = new System.Net.Sockets.Socket(ipEnd.AddressFamily, System.Net.Sockets.SocketType.Stream, System.Net.Sockets.ProtocolType.Tcp);
                     sLocal.ReceiveTimeout = this.nHTTPTimeOut;
                     sLocal.Connect(ipEnd);
                     if (sLocal.Connected) s = sLocal;
@@ -3043,9 +3048,9 @@ namespace Crawler
                 }
                 catch (Exception)
                 {
-                    if (s != null)
+                    if (sLocal != null)
                     {
-                        s.Close();
+                        sLocal.Close();
                         s = null;
                     }
                     return null;
@@ -3117,6 +3122,7 @@ namespace Crawler
                         localsWithTimeout.EndConnect(IResult);
                         bConnected = true;
                     }
+                    else localsWithTimeout.EndConnect(IResult);
                 }
                 catch (Exception e)
                 {
@@ -3180,14 +3186,14 @@ namespace Crawler
                     {
                         bytesReceived = recBytes;
                         nBytesToBeReceived = s.Receive(bytesReceived, bytesReceived.Length, SocketFlags.None);
-                        for (int x = 0; x < nBytesToBeReceived; x++)
+                        for (int x = 0; x < nBytesToBeReceived && i < nMaxSize; x++)
                         {
                             bytesToBeReceived[i++] = bytesReceived[x];
                         }
                     }
-                    while (nBytesToBeReceived > 0);
+                    while (nBytesToBeReceived > 0 && i < nMaxSize);
                     if (i == 0) throw new Exception("Null response from web server " + sHostName);
-                    else nBytesToBeReceived = i - 1;
+                    else nBytesToBeReceived = i;
                     sLog = System.Text.Encoding.UTF8.GetString(bytesToBeReceived, 0, nBytesToBeReceived);
                     sHttpRequest = "";
                     if (bWithContent || Utils.bDebug)
@@ -3431,8 +3437,8 @@ namespace Crawler
                 X = sPage.Split(new string[] { "\r\n" }, StringSplitOptions.None);
                 for (int i = 0; i < X.Length; i++)
                 {
-                    sLine = X[i].Trim().ToLower();
-                    if (sLine.Length > 10 && sLine.Substring(0, 9) == "location:")
+                    sLine = X[i].Trim();
+                    if (sLine.Length > 10 && sLine.Substring(0, 9).ToLower() == "location:")
                     {
                         sLocation = sLine.Substring(10);
                         break;
@@ -3477,32 +3483,38 @@ namespace Crawler
 
         private void TextBoxDNSWaitTextChanged(object sender, EventArgs e)
         {
-            this.DNSWait = int.Parse(this.textBoxDNSWait.Text.ToString());
+            int nValue;
+            if (int.TryParse(this.textBoxDNSWait.Text.ToString(), out nValue)) this.DNSWait = nValue;
         }
 
         private void TextBoxDNSErrorsTextChanged(object sender, EventArgs e)
         {
-            this.nMaxDNSErrors = int.Parse(this.textBoxDNSErrors.Text.ToString());
+            int nValue;
+            if (int.TryParse(this.textBoxDNSErrors.Text.ToString(), out nValue)) this.nMaxDNSErrors = nValue;
         }
 
         private void TextBoxTimeoutTextChanged(object sender, EventArgs e)
         {
-            this.nHTTPTimeOut = int.Parse(this.textBoxTimeout.Text.ToString());
+            int nValue;
+            if (int.TryParse(this.textBoxTimeout.Text.ToString(), out nValue)) this.nHTTPTimeOut = nValue;
         }
 
         private void TextBoxBaseWaitTextChanged(object sender, EventArgs e)
         {
-            this.timeBaseWait = int.Parse(this.textBoxBaseWait.Text.ToString());
+            int nValue;
+            if (int.TryParse(this.textBoxBaseWait.Text.ToString(), out nValue)) this.timeBaseWait = nValue;
         }
 
         private void TextBoxWaitSpreadTextChanged(object sender, EventArgs e)
         {
-            this.timeWaitSpread = int.Parse(this.textBoxWaitSpread.Text.ToString());
+            int nValue;
+            if (int.TryParse(this.textBoxWaitSpread.Text.ToString(), out nValue)) this.timeWaitSpread = nValue;
         }
 
         private void TextBoxWaitSitesTextChanged(object sender, EventArgs e)
         {
-            this.nWaitBetweenSites = int.Parse(this.textBoxWaitSites.Text.ToString());
+            int nValue;
+            if (int.TryParse(this.textBoxWaitSites.Text.ToString(), out nValue)) this.nWaitBetweenSites = nValue;
         }
 
         private System.Windows.Forms.Button buttonProfiler;

@@ -97,8 +97,10 @@ namespace Crawler {
             sbProf.Append("Method: Duration \r\n");
             
             if (dcProfiler != null) {
-                foreach (string sMeth in dcProfiler.Keys) {
-                    sbProf.Append(sMeth + ":" + dcProfiler[sMeth].getTotalDuration() + "\r\n");
+                lock (dcProfiler) {
+                    foreach (string sMeth in dcProfiler.Keys) {
+                        sbProf.Append(sMeth + ":" + dcProfiler[sMeth].getTotalDuration() + "\r\n");
+                    }
                 }
             }
             return sbProf.ToString();

@@ -44,14 +44,15 @@ namespace Crawler.Tests
             Reset();
             Write("a/l/p/alpha.test/T_alpha.test_BP_1_.txt", PageRow(1, "/robots.txt", "", 200), PageRow(2, "/", "", 200),
                 PageRow(3, "/", "about.html", -1), PageRow(4, "/docs/", "guide.html", 200));
-            Write("a/l/p/alpha.test/T_alpha.test_BP_2_.txt", PageRow(5, "/", "", 200), PageRow(6, "/", "new.html", 301));
+            Write("a/l/p/alpha.test/T_alpha.test_BP_2_.txt", PageRow(5, "/", "", 200), PageRow(6, "/", "new.html", 301), PageRow(7, "/", "find.html?q=a&p=2", 200));
             CalculateInbound dialog = Dialog(" www.Alpha.test ");
 
             Click(dialog, "buttonSitemap");
 
             string sitemap = Path.Combine(Files, "a", "l", "p", "alpha.test", "T_alpha.test_SM.xml");
-            Assert.Equal(new[] { "http://www.alpha.test/", "http://www.alpha.test/docs/guide.html", "http://www.alpha.test/new.html", "http://www.alpha.test/robots.txt" }, Locs(sitemap));
-            Assert.Equal(4, File.ReadAllLines(sitemap).Count(l => l == "<lastmod>" + DateTime.Now.ToString("yyyy-MM-dd") + "</lastmod>"));
+            Assert.Equal(new[] { "http://www.alpha.test/", "http://www.alpha.test/docs/guide.html", "http://www.alpha.test/find.html?q=a&p=2",
+                "http://www.alpha.test/new.html", "http://www.alpha.test/robots.txt" }, Locs(sitemap)); // an address's & is escaped
+            Assert.Equal(5, File.ReadAllLines(sitemap).Count(l => l == "<lastmod>" + DateTime.Now.ToString("yyyy-MM-dd") + "</lastmod>"));
             Assert.True(Ctl<Button>(dialog, "buttonSitemap").Enabled);
 
             File.Delete(Path.Combine(Files, "a", "l", "p", "alpha.test", "T_alpha.test_BP_2_.txt"));
@@ -81,6 +82,16 @@ namespace Crawler.Tests
             Assert.Equal("Completed. Found 3 in links", Ctl<Label>(dialog, "labelWhatHappens").Text);
             Assert.True(Ctl<Button>(dialog, "buttonStartCalculate").Enabled);
             Assert.False(Ctl<Button>(dialog, "buttonStopCalculate").Enabled);
+
+            Write("d/e/l/delta.test/T_delta.test_EL_1_.txt", "1<V>http://delta.test/<V>http://beta.test/<V>beta.test<V>20260101<V>one"); // count unreadable
+            using (Dialogs dialogs = new Dialogs())
+            {
+                Click(dialog, "buttonStartCalculate");
+                Assert.True(Pump(() => dialogs.Seen.Count == 1, 30));
+                Assert.StartsWith("Messages Calculate Inbound Links|", dialogs.Seen[0]);
+            }
+            Assert.False(dialog._bCalculateIsRunning); // the scan can start again and the dialog close
+            Assert.True(Ctl<Button>(dialog, "buttonStartCalculate").Enabled);
             dialog.Dispose();
         }
 
@@ -103,11 +114,12 @@ namespace Crawler.Tests
             }
             Assert.True(dialog.Visible);
             Click(dialog, "buttonStopCalculate");
+            Assert.False(Ctl<Button>(dialog, "buttonStartCalculate").Enabled); // no second scan before this one ends
             string links = Path.Combine(Files, "links.tmp"); // written in by another process, as Mono keeps share modes per process
             File.WriteAllText(links, "header\n" + LinkRow(1, "http://alpha.test/", "http://beta.test/", "beta.test") + "\n");
             Assert.True(Process.Start("sh", "-c \"cat '" + links + "' > '" + first + "'\"").WaitForExit(30000));
 
-            Assert.True(Pump(() => !dialog._bCalculateIsRunning, 30));
+            Assert.True(Pump(() => !dialog._bCalculateIsRunning && Ctl<Button>(dialog, "buttonStartCalculate").Enabled, 30));
             Assert.Equal(new[] { "alpha.test" }, Read("b/e/t/beta.test/T_beta.test_InboundLinks.txt").Select(l => Fields(l)[3]));
             dialog.Close();
             Assert.True(dialog.IsDisposed);

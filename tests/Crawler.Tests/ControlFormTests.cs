@@ -1,7 +1,9 @@
+using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 using static Crawler.Tests.TestEnv;
@@ -76,6 +78,15 @@ namespace Crawler.Tests
             Assert.Equal("127.0.0.53", ctrl.sDNSAlternateServerIP);
             Assert.False(ctrl.bOnlyAlternateDNSServer);
             Assert.Equal(10, ctrl.nMaxCycleNo);
+
+            ctrl.lockMutex("SAVE DNS IP"); // a save on another thread waits for the lock
+            Exception error = null;
+            Thread other = new Thread(() => { try { ctrl.lockMutex("SAVE DNS OPTION"); ctrl.unlockMutex("SAVE DNS OPTION"); } catch (Exception e) { error = e; } });
+            other.Start();
+            Assert.False(other.Join(300));
+            ctrl.unlockMutex("SAVE DNS IP");
+            Assert.True(other.Join(5000));
+            Assert.Null(error);
             ctrl.Dispose();
         }
 
@@ -225,10 +236,13 @@ namespace Crawler.Tests
             Assert.Contains(Directory.GetFiles(Path.Combine(Files, "_Archive")), f => Path.GetFileName(f).StartsWith("browseLog_"));
             Assert.False(ctrl._bStopAll);
 
-            Assert.True(ctrl.restartSiteListFromBrowsed(1)); // cycle 2 was the last
+            Thread.Sleep(1000); // the log's archive is named by the second
+            Assert.True(ctrl.restartSiteListFromBrowsed(1)); // cycle 2 was the last: every site back for cycle 0, then the end
             Assert.Equal(0, ctrl.nCycleNo);
             Assert.True(ctrl._bStopAll);
-            Assert.Equal("2", ConfigOnDisk()["CycleNo"]);
+            Assert.Equal("0", ConfigOnDisk()["CycleNo"]);
+            Assert.Equal(new[] { "alpha.test<V>0", "beta.test<V>0" }, Read("T_Sites.txt").Select(l => Fields(l)[0] + "<V>" + Fields(l)[2]).OrderBy(l => l));
+            Assert.Empty(ctrl.dcSitesBrowsedAll);
             ctrl.Dispose();
         }
 
@@ -242,6 +256,10 @@ namespace Crawler.Tests
             Assert.Equal("-1", ctrl.getIPAddressBySocketAll("nowhere.test", 1, "127.0.0.1", 0));
             Assert.Equal("-1", ctrl.getIPAddressBySocketAll("alpha.test", 1, "dns.local", 0));
             Assert.Equal("127.0.0.1", ctrl.getIPAddressForDomain("beta.test", "beta.test", 1)); // Only Alternate: asks 127.0.0.1
+
+            Ctl<CheckBox>(ctrl, "checkBoxOnlyAlternateDNS").Checked = false;
+            ctrl.sDNSServerIP = "127.0.0.2"; // the machine's server gives no answer: the alternate is asked
+            Assert.Equal("127.0.0.1", ctrl.getIPAddress("alpha.test", 1));
             ctrl.Dispose();
         }
     }

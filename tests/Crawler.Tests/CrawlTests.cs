@@ -49,7 +49,8 @@ namespace Crawler.Tests
             string[] errors = Lines(Path.Combine(files, "T_Sites_Errors.txt"));
             Assert.Contains(errors, l => l.StartsWith("nowhere.test<V>") && Fields(l)[2] == "-5"); // no DNS answer
             Assert.Contains(errors, l => l.StartsWith("gamma.test<V>") && Fields(l)[2] == "-800"); // "/" answers 404
-            Assert.StartsWith("beta.test<V>", Lines(Path.Combine(files, "T_Sites_BrowsedAll.txt")).Skip(1).Single());
+            Assert.Equal(new[] { "alpha.test", "beta.test" }, Lines(Path.Combine(files, "T_Sites.txt")).Skip(1).Select(l => Fields(l)[0]).OrderBy(s => s)); // back for cycle 0
+            Assert.Contains("<CycleNo>0</CycleNo>", File.ReadAllText(Path.Combine(dir, "XML_Config.xml")));
 
             string alpha = Path.Combine(files, "a", "l", "p", "alpha.test");
             string[][] pages = Lines(Path.Combine(alpha, "T_alpha.test_BP_1_.txt")).Skip(1).Select(Fields).ToArray();

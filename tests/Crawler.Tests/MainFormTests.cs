@@ -38,6 +38,10 @@ namespace Crawler.Tests
             ControlForm ctrl = StartControl();
             MainForm browse = NewBrowse(ctrl);
             Ctl<TextBox>(browse, "textBoxLevel").Text = "1"; // robots.txt is a level 1 page
+            TextBox dnsWait = Ctl<TextBox>(browse, "textBoxDNSWait");
+            dnsWait.Text = ""; // cleared to type a new value
+            dnsWait.Text = "2";
+            Assert.Equal(2, Get(browse, "DNSWait"));
 
             Click(browse, "buttonAutoBrowse");
 
@@ -66,6 +70,25 @@ namespace Crawler.Tests
             Assert.NotEmpty(ctrl.dcSitesBrowsed);
             Assert.True(ctrl.dcSites.ContainsKey("gamma.test"));
             Assert.False(ctrl._bStopAll);
+            ctrl.Dispose();
+        }
+
+        [Fact]
+        public void AllSitesReservedByAnotherWindow_LoopEndsWhenRestartIsOff()
+        {
+            Reset();
+            Write("T_Sites.txt", "alpha.test");
+            ControlForm ctrl = StartControl();
+            Ctl<CheckBox>(ctrl, "checkBoxRestartBrowse").Checked = false;
+            MainForm browse = NewBrowse(ctrl);
+            ctrl.updateSiteListElement("alpha.test", false, -100, "", -1, -1, -1, -1, -1, -1); // as browse window 2 reserves it
+
+            Click(browse, "buttonAutoBrowse");
+
+            Assert.True(WaitBrowseEnd(browse, 30));
+            Assert.StartsWith("Auto browse finalized", Ctl<Label>(browse, "labelUrlBrowsed").Text);
+            Assert.True(Utils._mSincron.WaitOne(0)); // and the lock is free
+            Utils._mSincron.ReleaseMutex();
             ctrl.Dispose();
         }
 
@@ -134,6 +157,8 @@ namespace Crawler.Tests
             Assert.Equal("", get("/old.html"));
             Assert.Equal(301, Get(browse, "nLastHTTPResponseCode"));
             Assert.Equal("http://alpha.test/new.html", args[6]);
+            string moved = "HTTP/1.1 302 Found\r\nLOCATION: http://alpha.test/Docs/Guide.html\r\n";
+            Assert.Equal("http://alpha.test/Docs/Guide.html", browse.getLocationFromPage(ref moved));
             Assert.Equal("", get("/missing.html"));
             Assert.Equal(-404, Get(browse, "nLastHTTPResponseCode"));
 
@@ -185,6 +210,7 @@ namespace Crawler.Tests
             Assert.Equal("/|about.html", resolve("../about.html", "/docs/"));
             Assert.Equal("/a/|c.html", resolve("http://www.alpha.test/a/./b/../c.html", "/x/"));
             Assert.Equal("/|", resolve("/", "/docs/"));
+            Assert.Equal("/news/|new", resolve("/news/new", "/")); // the page's name inside a folder's stays
             browse.Dispose();
         }
 
