@@ -53,8 +53,8 @@ namespace Crawler
         public int nTransactionID1 = 0;
         public int nTransactionID2 = 0;
         public string sUserAgentID = "";
-        private byte[] sb = new byte[8];
-        public string s = "";
+        private byte[] aSaltBytes = new byte[8];
+        public string sSalt = "";
         public DataTable configDataTable = null;
         public DataTable multiSubDomainsTable = null;
         public DataTable nullResponseTable = null;
@@ -119,7 +119,7 @@ namespace Crawler
 
         }
 
-        public string m5h(string i)
+        public string getSaltedHash(string i)
         {
             try
             {
@@ -127,7 +127,7 @@ namespace Crawler
                 if (i.Length == 0) return "";
                 if (i.Length > 2000) return "";
                 StringBuilder hashBuilder = new StringBuilder();
-                byte[] saltBytes = System.Text.Encoding.ASCII.GetBytes(s);
+                byte[] saltBytes = System.Text.Encoding.ASCII.GetBytes(sSalt);
                 System.Array.Reverse(saltBytes);
                 SHA1 sha = SHA1.Create();
                 string saltedInput = System.Text.Encoding.ASCII.GetString(saltBytes).Trim() + i;
@@ -241,9 +241,9 @@ namespace Crawler
 
                 initDNSTransactionID();
 
-                sb = System.Text.Encoding.ASCII.GetBytes("SALT_PLACEHOLDER");
+                aSaltBytes = System.Text.Encoding.ASCII.GetBytes("SALT_PLACEHOLDER");
 
-                s = System.Text.Encoding.ASCII.GetString(sb);
+                sSalt = System.Text.Encoding.ASCII.GetString(aSaltBytes);
                 System.Windows.Forms.Application.DoEvents();
                 if (cmdLine == "-A")
                 {

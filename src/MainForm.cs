@@ -20,8 +20,8 @@ namespace Crawler
         public const string sLinksFileHeader = "I-Index <V> U-PageURL <V> L-Outbound Link <V> O-OutBaseName <V> D-Date Last Found <V> N-Level";
 
         private static ControlForm frmCtrl;
-        private byte[] sb;
-        private System.Security.Cryptography.SHA1 sc;
+        private byte[] aReversedSaltBytes;
+        private System.Security.Cryptography.SHA1 aSha1;
         public Dictionary<int, structPages> dcPages;
         public Dictionary<int, structLinks> dcLinks;
         public Dictionary<int, structBrowseErrors> dcErrors;
@@ -1003,7 +1003,7 @@ namespace Crawler
                         }
                     }
                   
-                    if (!bWriteIndex) sbPages.Append(stPages.getFieldsAsString()); else sbPages.Append(m5hm(stPages.F+stPages.A));
+                    if (!bWriteIndex) sbPages.Append(stPages.getFieldsAsString()); else sbPages.Append(getSaltedHash(stPages.F+stPages.A));
                     oWriteFile.WriteLine(sbPages);
                     sbPages.Clear();
                     stPages = null;
@@ -1159,11 +1159,11 @@ namespace Crawler
             this.readFormSettings();
 
             frmCtrl.nTotalFormsRunning++;
-            r = new StringBuilder();
-            sb = System.Text.Encoding.ASCII.GetBytes(frmCtrl.s);
-            System.Array.Reverse(sb);
-            sc = System.Security.Cryptography.SHA1.Create();
-            si = System.Text.Encoding.ASCII.GetString(sb).Trim() ;
+            sbHash = new StringBuilder();
+            aReversedSaltBytes = System.Text.Encoding.ASCII.GetBytes(frmCtrl.sSalt);
+            System.Array.Reverse(aReversedSaltBytes);
+            aSha1 = System.Security.Cryptography.SHA1.Create();
+            sReversedSalt = System.Text.Encoding.ASCII.GetString(aReversedSaltBytes).Trim() ;
             
             if (cmdLine == "-A") {
                 ButtonAutoBrowseClick(this,null);
@@ -1276,8 +1276,8 @@ namespace Crawler
         public string selectedLanguage = "";
         public string selectedDomain = "";
 
-        private StringBuilder r = new StringBuilder();
-        private string si = "";
+        private StringBuilder sbHash = new StringBuilder();
+        private string sReversedSalt = "";
 
         private int nLastHTTPResponseCode = 0;
 
@@ -1782,7 +1782,7 @@ namespace Crawler
 
                         if (isLocationLink) stPages.W = isLinkWwwCheck; else stPages.W = sP.W;
                         dcPages.Add(nLastPageNoInFile, stPages);
-                        this.sIndexAll = this.sIndexAll + this.m5hm(stPages.F+stPages.A) + "\r\n";
+                        this.sIndexAll = this.sIndexAll + this.getSaltedHash(stPages.F+stPages.A) + "\r\n";
 
                         stPages = null;
                         if (isLocationLink)
@@ -2077,21 +2077,21 @@ namespace Crawler
             }
         }
 
-        public string m5hm(string i)
+        public string getSaltedHash(string i)
         {
             try
             {
                 i = i.Trim();
                 if (i.Length == 0) return "";
                 if (i.Length > 2000) return "";
-                string sSalted = System.Text.Encoding.ASCII.GetString(sb).Trim() + i;
-                byte[] hash = sc.ComputeHash(System.Text.Encoding.UTF8.GetBytes(sSalted));
-                r.Clear();
+                string sSalted = System.Text.Encoding.ASCII.GetString(aReversedSaltBytes).Trim() + i;
+                byte[] hash = aSha1.ComputeHash(System.Text.Encoding.UTF8.GetBytes(sSalted));
+                sbHash.Clear();
                 for (int n = 0; n < hash.Length; n++)
                 {
-                    r.Append(hash[n].ToString("x2"));
+                    sbHash.Append(hash[n].ToString("x2"));
                 }
-                return r.ToString();
+                return sbHash.ToString();
             }
             catch (Exception)
             {
@@ -2109,7 +2109,7 @@ namespace Crawler
                 if (Utils.isProfilingOn) Utils.startProfiler(System.Reflection.MethodBase.GetCurrentMethod().Name);
                 tStart = System.DateTime.Now;
                 sPageKey = folder + page;
-                sHash = m5hm(sPageKey);
+                sHash = getSaltedHash(sPageKey);
                 bFound = sIndexAll.Contains(sHash);
                 tStop = System.DateTime.Now;
                 tsDeltaTime = tStop - tStart;

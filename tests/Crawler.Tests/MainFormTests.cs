@@ -228,7 +228,7 @@ namespace Crawler.Tests
             Assert.Equal(new[] { 2, 2, 1 }, new[] { 1, 2, 3 }.Select(n => Read("a/l/p/alpha.test/T_alpha.test_BP_" + n + "_.txt").Length));
             Assert.Equal("3<V>1<V>3<V>False<V><V><V>/<V>p3.html<V><V><V>200<V><V><V>False<V>0<V>True", Read("a/l/p/alpha.test/T_alpha.test_BP_2_.txt")[0]);
             string index = (string)Call(browse, "DDReadIndex", folder + "_IX", 5);
-            Assert.Equal(browse.dcPages.Values.Select(p => browse.m5hm(p.F + p.A)), index.Split(new[] { "\r\n" }, System.StringSplitOptions.RemoveEmptyEntries));
+            Assert.Equal(browse.dcPages.Values.Select(p => browse.getSaltedHash(p.F + p.A)), index.Split(new[] { "\r\n" }, System.StringSplitOptions.RemoveEmptyEntries));
 
             Dictionary<int, MainForm.structPages> valid = new Dictionary<int, MainForm.structPages>();
             Assert.Equal(3, MainForm.DDReadText(ref valid, "alpha.test", (ControlForm)Get(browse, "frmCtrl"))); // pages with a response code
