@@ -1367,8 +1367,8 @@ namespace Crawler
                 Socket aClient = null;
 
                 int nQueueLength = dcSites.Count;
-                string sLinkme = "";
-                int nLinkmeLength = 0;
+                string sName = "";
+                int nLabelLength = 0;
                 byte[] recvData = new byte[512];
                 try
                 {
@@ -1422,18 +1422,18 @@ namespace Crawler
                             nHeaderNumber = recvData[1]; // ID
                             sResponse = Encoding.ASCII.GetString(recvData);
                             nn = 12;
-                            sLinkme = "";
-                            nLinkmeLength = 0;
+                            sName = "";
+                            nLabelLength = 0;
                             nResourceDataLength = 0;
                             bool bMalformed = false;
                             for (int i = 0; i < stLabels.Length; i++)
                             {
                                 if (nn >= nReceived) { bMalformed = true; break; }
-                                nLinkmeLength = recvData[nn];
+                                nLabelLength = recvData[nn];
                                 nn++;
-                                if (nn + nLinkmeLength > nReceived) { bMalformed = true; break; }
-                                sLinkme = sResponse.Substring(nn, nLinkmeLength);
-                                nn = nn + nLinkmeLength;
+                                if (nn + nLabelLength > nReceived) { bMalformed = true; break; }
+                                sName = sResponse.Substring(nn, nLabelLength);
+                                nn = nn + nLabelLength;
                             }
                             nn = nn + 8;
 
@@ -1457,7 +1457,7 @@ namespace Crawler
                                             sType = "SOA";
                                             Utils.logMsg("getIPAddressBySocketAll SOA for:" + sBaseName);
                                             nn = nn + 9;
-                                            sLinkme = "";
+                                            sName = "";
                                             int ncCount = 0;
                                             //0xc0 означает, что это либо число 192, либо сумма чисел 128 и 64!
                                             int ix = nn;
@@ -1473,17 +1473,17 @@ namespace Crawler
                                                 }
                                                 else
                                                 {
-                                                    nLinkmeLength = recvData[ix];
+                                                    nLabelLength = recvData[ix];
                                                     ix++;
-                                                    if (ix + nLinkmeLength > nReceived) break;
-                                                    if (sLinkme == "") sLinkme = sResponse.Substring(ix, nLinkmeLength); else sLinkme = sLinkme + "." + sResponse.Substring(ix, nLinkmeLength);
-                                                    ix = ix + nLinkmeLength;
+                                                    if (ix + nLabelLength > nReceived) break;
+                                                    if (sName == "") sName = sResponse.Substring(ix, nLabelLength); else sName = sName + "." + sResponse.Substring(ix, nLabelLength);
+                                                    ix = ix + nLabelLength;
                                                 }
                                             }
                                             if (nRecursionNumber < 4)
                                             {
                                                 nRecursionNumber++;
-                                                sIPAddressAnswer = getIPAddressBySocketAll(sLinkme, nFormNumber, DNSServerIP, nRecursionNumber);
+                                                sIPAddressAnswer = getIPAddressBySocketAll(sName, nFormNumber, DNSServerIP, nRecursionNumber);
 
                                                 if (sIPAddressAnswer != "-1")
                                                     sIP = getIPAddressBySocketAll(strBaseName, nFormNumber, sIPAddressAnswer, nRecursionNumber);
@@ -1835,7 +1835,7 @@ namespace Crawler
                 dcIPSitesFirstQueue = new Dictionary<string, int>();
                 bool bIsEmpty = false;
                 string[] mytableofkeys = null;
-                string sLinkme = "";
+                string sSite = "";
 
                 updateTextUrlBrowsed("Sorted " + dcSitesSortedByIP.Count.ToString() + " remained " + dcSites.Count.ToString()); 
                 updateTextUrlBrowsed("Prepare the list of sites IPs"); 
@@ -1872,7 +1872,7 @@ namespace Crawler
 
                 //as long there are items in dcSites we should extract maximum nQueueCapacity per IP Address
                 //in order to extract first the largest number of IP Addresses
-                string mySite = "";
+                string myIP = "";
                 int nCount = 0;
                 updateTextUrlBrowsed("Group sites by IP"); 
                 foreach (string key1 in dcSites.Keys)
@@ -1890,10 +1890,10 @@ namespace Crawler
                 dcIPSitesFirstQueue.Keys.CopyTo(mytableofkeys, 0);
                 for (int i = 0; i < Math.Min(nQueueCapacity, dcIPSitesFirstQueue.Count); i++)
                 {
-                    mySite = mytableofkeys[i];
-                    nCount = dcIPSitesFirstQueue[mySite];
-                    dcQueue.Add(mySite, nCount);
-                    dcIPSitesFirstQueue.Remove(mySite);
+                    myIP = mytableofkeys[i];
+                    nCount = dcIPSitesFirstQueue[myIP];
+                    dcQueue.Add(myIP, nCount);
+                    dcIPSitesFirstQueue.Remove(myIP);
                 }
 
                 mytableofkeys = null;
@@ -1905,20 +1905,20 @@ namespace Crawler
 
                 while (mytableofkeys.Length > 0)
                 {
-                    mySite = "";
+                    myIP = "";
                     nCount = 0;
                     bIsEmpty = false;
                     for (i2=i3; i2 < mytableofkeys.Length; i2++)
                     {
                         i3++;
-                        mySite = mytableofkeys[i2];
-                        sLinkme = "";
-                        sLinkme = findFirstRowInDictionaryByKey(mySite, ref dcSitesGroupedByIP);
-                        if (sLinkme != null)
+                        myIP = mytableofkeys[i2];
+                        sSite = "";
+                        sSite = findFirstRowInDictionaryByKey(myIP, ref dcSitesGroupedByIP);
+                        if (sSite != null)
                         {
-                            aSite = dcSitesSortedByIP[sLinkme];
-                            dcSitesSortedByIPOut.Add(sLinkme, aSite);
-                            dcSitesSortedByIP.Remove(sLinkme);
+                            aSite = dcSitesSortedByIP[sSite];
+                            dcSitesSortedByIPOut.Add(sSite, aSite);
+                            dcSitesSortedByIP.Remove(sSite);
                             updateTextUrlBrowsed("IPs " + dcIPSitesFirstQueue.Count.ToString() + " sorted " + dcSitesSortedByIPOut.Count.ToString() + " remained " + dcSitesSortedByIP.Count.ToString()); 
                         }
                         else
@@ -1931,7 +1931,7 @@ namespace Crawler
 
                     if (bIsEmpty)
                     {
-                        dcQueue.Remove(mySite);
+                        dcQueue.Remove(myIP);
                         if (dcIPSitesFirstQueue.Count > 0)
                         {
                             int i1 = 0;
@@ -1940,15 +1940,15 @@ namespace Crawler
                             {
                                 string sKey = key1;
                                 i1++;
-                                mySite = sKey;
+                                myIP = sKey;
                                 nCount = dcIPSitesFirstQueue[sKey];
                                 if (i1 == 1)
                                 {
                                     break;
                                 }
                             }
-                            dcQueue.Add(mySite, nCount);
-                            dcIPSitesFirstQueue.Remove(mySite);
+                            dcQueue.Add(myIP, nCount);
+                            dcIPSitesFirstQueue.Remove(myIP);
                             mytableofkeys = null;
                             mytableofkeys = new string[dcQueue.Count];
                             dcQueue.Keys.CopyTo(mytableofkeys, 0);

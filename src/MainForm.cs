@@ -153,26 +153,26 @@ namespace Crawler
                 try
                 {
                     if (Utils.isProfilingOn) Utils.startProfiler(System.Reflection.MethodBase.GetCurrentMethod().Name+"1");
-                    int nCiclysInSiteList = 0;
+                    int nTokens = 0;
 
                     if (sTokens == null) return;
 
-                    nCiclysInSiteList = sTokens.Length;
-                    if (nCiclysInSiteList >= 2) this.L = int.Parse(sTokens[1].Trim());
-                    if (nCiclysInSiteList >= 3) this.R = int.Parse(sTokens[2].Trim());
-                    if (nCiclysInSiteList >= 4) this.B = System.Convert.ToBoolean((sTokens[3].Trim()));
-                    if (nCiclysInSiteList >= 5) this.U = (sTokens[4].Trim());
-                    if (nCiclysInSiteList >= 6) this.P = (sTokens[5].Trim());
-                    if (nCiclysInSiteList >= 7) this.F = (sTokens[6].Trim());
-                    if (nCiclysInSiteList >= 8) this.A = (sTokens[7].Trim());
-                    if (nCiclysInSiteList >= 9) this.D = (sTokens[8].Trim());
-                    if (nCiclysInSiteList >= 10) this.M = (sTokens[9].Trim());
-                    if (nCiclysInSiteList >= 11) this.H = System.Convert.ToInt32(sTokens[10].Trim());
-                    if (nCiclysInSiteList >= 12) this.T = (sTokens[11].Trim());
-                    if (nCiclysInSiteList >= 13) this.C = (sTokens[12].Trim());
-                    if (nCiclysInSiteList >= 14) this.W = System.Convert.ToBoolean((sTokens[13].Trim()));
-                    if (nCiclysInSiteList >= 15) this.N = int.Parse(sTokens[14].Trim());
-                    if (nCiclysInSiteList >= 16) this.RT = System.Convert.ToBoolean((sTokens[15].Trim()));
+                    nTokens = sTokens.Length;
+                    if (nTokens >= 2) this.L = int.Parse(sTokens[1].Trim());
+                    if (nTokens >= 3) this.R = int.Parse(sTokens[2].Trim());
+                    if (nTokens >= 4) this.B = System.Convert.ToBoolean((sTokens[3].Trim()));
+                    if (nTokens >= 5) this.U = (sTokens[4].Trim());
+                    if (nTokens >= 6) this.P = (sTokens[5].Trim());
+                    if (nTokens >= 7) this.F = (sTokens[6].Trim());
+                    if (nTokens >= 8) this.A = (sTokens[7].Trim());
+                    if (nTokens >= 9) this.D = (sTokens[8].Trim());
+                    if (nTokens >= 10) this.M = (sTokens[9].Trim());
+                    if (nTokens >= 11) this.H = System.Convert.ToInt32(sTokens[10].Trim());
+                    if (nTokens >= 12) this.T = (sTokens[11].Trim());
+                    if (nTokens >= 13) this.C = (sTokens[12].Trim());
+                    if (nTokens >= 14) this.W = System.Convert.ToBoolean((sTokens[13].Trim()));
+                    if (nTokens >= 15) this.N = int.Parse(sTokens[14].Trim());
+                    if (nTokens >= 16) this.RT = System.Convert.ToBoolean((sTokens[15].Trim()));
                 }catch (Exception e) {
                     if (sTokens != null)  throw new Exception("Error SetFieldsFromArray: "+string.Join("<V>",sTokens)+" / "+e.Message);
                     else  throw e;
@@ -310,16 +310,16 @@ namespace Crawler
             public void SetFieldsFromArray(ref string[] sTokens)
             {
                 if (Utils.isProfilingOn) Utils.startProfiler(System.Reflection.MethodBase.GetCurrentMethod().Name+"2");
-                int nCiclysInSiteList = 0;
+                int nTokens = 0;
 
                 if (sTokens == null) return;
 
-                nCiclysInSiteList = sTokens.Length;
-                if (nCiclysInSiteList >= 2) U = (sTokens[1].Trim());
-                if (nCiclysInSiteList >= 3) L = (sTokens[2].Trim());
-                if (nCiclysInSiteList >= 4) O = (sTokens[3].Trim());
-                if (nCiclysInSiteList >= 5) D = (sTokens[4].Trim());
-                if (nCiclysInSiteList >= 6) N = int.Parse(sTokens[5].Trim());
+                nTokens = sTokens.Length;
+                if (nTokens >= 2) U = (sTokens[1].Trim());
+                if (nTokens >= 3) L = (sTokens[2].Trim());
+                if (nTokens >= 4) O = (sTokens[3].Trim());
+                if (nTokens >= 5) D = (sTokens[4].Trim());
+                if (nTokens >= 6) N = int.Parse(sTokens[5].Trim());
                 if (Utils.isProfilingOn) Utils.stopProfiler(System.Reflection.MethodBase.GetCurrentMethod().Name+"2");
             }
         }
@@ -3220,7 +3220,7 @@ namespace Crawler
                     {
                         if (sResponseHdr.IndexOf("chunked") != -1) bChunkedData = true;
                     }
-                    int timeNow = 0;
+                    int nChunkPos = 0;
                     int iEndChunked = 0;
                     string sResp = "";
                     int iToken = 0;
@@ -3230,11 +3230,11 @@ namespace Crawler
                     if (bChunkedData)
                     {
                         sbrReceive.Append(sResponseHdr);
-                        timeNow = nDataPos;
+                        nChunkPos = nDataPos;
                         while (iToken < nBytesToBeReceived)
                         {
                             bEndFound = false;
-                            for (iToken = timeNow; iToken < nBytesToBeReceived; iToken++)
+                            for (iToken = nChunkPos; iToken < nBytesToBeReceived; iToken++)
                             {
                                 if (bytesToBeReceived[iToken] == 13 && bytesToBeReceived[iToken + 1] == 10)
                                 {
@@ -3246,7 +3246,7 @@ namespace Crawler
                             if (bEndFound)
                             {
                                 sResp = "";
-                                sResp = System.Text.Encoding.GetEncoding("ASCII").GetString(bytesToBeReceived, timeNow, (iEndChunked - timeNow)).Trim();
+                                sResp = System.Text.Encoding.GetEncoding("ASCII").GetString(bytesToBeReceived, nChunkPos, (iEndChunked - nChunkPos)).Trim();
                                 if (sResp.Length == 3) sResp = "0" + sResp;
                                 if (sResp.Length == 2) sResp = "00" + sResp;
                                 int chunkLength1;
@@ -3265,12 +3265,12 @@ namespace Crawler
                                 }
                                 szContent = utf8.GetString(bytesFromWebServer, 0, chunkLength1);
                                 sbrReceive.Append(szContent);
-                                timeNow = iEndChunked + chunkLength1 + 1;
-                                for (iToken = timeNow; iToken < nBytesToBeReceived; iToken++)
+                                nChunkPos = iEndChunked + chunkLength1 + 1;
+                                for (iToken = nChunkPos; iToken < nBytesToBeReceived; iToken++)
                                 {
                                     if (bytesToBeReceived[iToken] == 13 || bytesToBeReceived[iToken] == 10)
                                     {
-                                        timeNow = timeNow + 1;
+                                        nChunkPos = nChunkPos + 1;
                                     }
                                     else
                                     {
