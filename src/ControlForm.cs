@@ -619,11 +619,11 @@ namespace Crawler
 
                 string sLine = sSiteHeader;
                 OutputFile.WriteLine(sLine);
-                structSites xv;
+                structSites aSite;
                 foreach (string item in dcObject.Keys)
                 {
-                    xv = dcObject[item];
-                    sLine = xv.getFieldsAsString(item.ToString());
+                    aSite = dcObject[item];
+                    sLine = aSite.getFieldsAsString(item.ToString());
                     OutputFile.WriteLine(sLine);
                 }
                 OutputFile.Close();
@@ -688,12 +688,12 @@ namespace Crawler
             try
             {
                 if (Utils.isProfilingOn) Utils.startProfiler(System.Reflection.MethodBase.GetCurrentMethod().Name);
-                structSites xv;
+                structSites aSite;
                 Dictionary<string, structSites> dcOut = new Dictionary<string, structSites>();
                 foreach (string item in dcSourceSites.Keys)
                 {
-                    xv = dcSourceSites[item];
-                    if (xv.C == nCycleNo) dcOut.Add(item, xv);
+                    aSite = dcSourceSites[item];
+                    if (aSite.C == nCycleNo) dcOut.Add(item, aSite);
                 }
                 return dcOut;
             }
@@ -1757,13 +1757,13 @@ namespace Crawler
             {
                 if (Utils.isProfilingOn) Utils.startProfiler(System.Reflection.MethodBase.GetCurrentMethod().Name);
                 strKey = "";
-                structSites xv;
+                structSites aSite;
                 foreach (string item in dcObject.Keys)
                 {
-                    xv = dcObject[item];
+                    aSite = dcObject[item];
                     strKey = item;
-                    if (xv.I == value)
-                        return xv;
+                    if (aSite.I == value)
+                        return aSite;
                 }
                 return null;
             }
@@ -1791,11 +1791,11 @@ namespace Crawler
                 string sSite;
                 if (dcObject.ContainsKey(strKey))
                 {
-                    structGroupedSitesByIP aG = dcObject[strKey];
-                    if (aG.S.Count > 0)
+                    structGroupedSitesByIP aGroup = dcObject[strKey];
+                    if (aGroup.S.Count > 0)
                     {
-                        sSite = aG.S[0].ToString();
-                        aG.S.RemoveAt(0);
+                        sSite = aGroup.S[0].ToString();
+                        aGroup.S.RemoveAt(0);
                         return sSite;
                     }
                 }
@@ -1882,8 +1882,8 @@ namespace Crawler
                     dcSitesSortedByIP.Add(sKey, aSite);
                     if (aSite.I != "")
                     {
-                        structGroupedSitesByIP xxG = dcSitesGroupedByIP[aSite.I];
-                        xxG.S.Add(sKey);
+                        structGroupedSitesByIP aGroup = dcSitesGroupedByIP[aSite.I];
+                        aGroup.S.Add(sKey);
                     }
                 }
                 mytableofkeys = new string[dcIPSitesFirstQueue.Count];

@@ -37,15 +37,15 @@ namespace Crawler {
         }
 
         public static void Dsp(string sDsp, string sCaption, IWin32Window owner, bool isReadOnly) {
-            Info e = new Info(isReadOnly);
-            e.setDsp(sDsp);
+            Info frmInfo = new Info(isReadOnly);
+            frmInfo.setDsp(sDsp);
 
             // The caption follows the designer title, so "Errors" shows as "Messages Errors".
-            e.Text += " " + sCaption;
+            frmInfo.Text += " " + sCaption;
             // ShowDialog blocks until the window closes, so the text is logged only after the user
             // dismisses it.
-            e.ShowDialog(owner);
-            e.Dispose();
+            frmInfo.ShowDialog(owner);
+            frmInfo.Dispose();
 
             // This writes only while Utils.bDebug is on.
             Utils.logMsg(sCaption + "#" + sDsp);

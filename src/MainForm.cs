@@ -669,8 +669,8 @@ namespace Crawler
             }
             catch (Exception e)
             {
-                string[] X = new string[] { e.Message, " File: ", sFilePath, sFilePathP, "\r\n nSelectedPageNo:  ", nSelectedPageNo.ToString()};
-                Exception e2 = new Exception(string.Concat(X), e);
+                string[] sMessageParts = new string[] { e.Message, " File: ", sFilePath, sFilePathP, "\r\n nSelectedPageNo:  ", nSelectedPageNo.ToString()};
+                Exception e2 = new Exception(string.Concat(sMessageParts), e);
                 throw e2;
             }
          }finally {
@@ -3433,11 +3433,11 @@ namespace Crawler
                 if (Utils.isProfilingOn) Utils.startProfiler(System.Reflection.MethodBase.GetCurrentMethod().Name);
                 string sLine;
                 string sLocation = "";
-                string[] X;
-                X = sPage.Split(new string[] { "\r\n" }, StringSplitOptions.None);
-                for (int i = 0; i < X.Length; i++)
+                string[] sHeaderLines;
+                sHeaderLines = sPage.Split(new string[] { "\r\n" }, StringSplitOptions.None);
+                for (int i = 0; i < sHeaderLines.Length; i++)
                 {
-                    sLine = X[i].Trim();
+                    sLine = sHeaderLines[i].Trim();
                     if (sLine.Length > 10 && sLine.Substring(0, 9).ToLower() == "location:")
                     {
                         sLocation = sLine.Substring(10);
