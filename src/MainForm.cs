@@ -2588,7 +2588,7 @@ namespace Crawler
                         bIPFound = false;
                         updateTextUrlBrowsed(bWithDebug,"Wait to enter in browsing...");
                         this.lockMutex("PICK SITE", "START_BROWSE");
-                        //3. Check browse finished
+                        // Check browse finished
                         if (!this.isBrowseRunning)
                         {
                             this.siteToBeBrowsed = "";
@@ -2643,7 +2643,7 @@ namespace Crawler
                                 sDomain = "";
                                 double nSiteSpeedTmp = -1;
                                 
-                                // 4a. Get the next site
+                                // Get the next site
                                 nSiteRespMsgCode = stSite.C;
                                 siteURL = kvp.Key;
                                 sSiteIPAddress = stSite.I;
