@@ -136,7 +136,7 @@ namespace Crawler
                 {
                     hashBuilder.Append(hash[n].ToString("x2"));
                 }
-                return hashBuilder.ToString(); ;
+                return hashBuilder.ToString();
             }
             catch (Exception)
             {
@@ -799,9 +799,8 @@ namespace Crawler
                 configDataTable.WriteXml(Utils.getFolderForFile("", "Config") + "XML_Config.xml");
 
                 updateTextUrlBrowsed(nFormNumber.ToString() + " / Move browsed sites to sites to be browsed"); 
-                foreach (string item in dcSitesBrowsed.Keys)
+                foreach (string sKey in dcSitesBrowsed.Keys)
                 {
-                    string sKey = item;
                     if (dcSites.ContainsKey(sKey) == false)
                     {
                         dcSites.Add(sKey, dcSitesBrowsed[sKey]);
@@ -812,9 +811,8 @@ namespace Crawler
                 if (nCycleNo == 0)
                 {
                     updateTextUrlBrowsed(nFormNumber.ToString() + " / Move browsed sites all to sites to be browsed"); 
-                    foreach (string item in dcSitesBrowsedAll.Keys)
+                    foreach (string sKey in dcSitesBrowsedAll.Keys)
                     {
-                        string sKey = item;
                         if (dcSites.ContainsKey(sKey) == false)
                         {
                             dcSites.Add(sKey, dcSitesBrowsedAll[sKey]);
@@ -828,9 +826,8 @@ namespace Crawler
                     updateTextUrlBrowsed(nFormNumber.ToString() + " / Take error sites that did not respond (-800)"); 
                     dcObj = null;
                     dcObj = DDAppFilterStructSites(ref dcSitesErrors, -800);
-                    foreach (string item in dcObj.Keys)
+                    foreach (string sKey in dcObj.Keys)
                     {
-                        string sKey = item;
                         if (dcSites.ContainsKey(sKey) == false)
                         {
                             dcSite = dcObj[sKey];
@@ -846,9 +843,8 @@ namespace Crawler
                     updateTextUrlBrowsed(nFormNumber.ToString() + " / Take error sites that are not .ro (-2)"); 
                     dcObj = null;
                     dcObj = DDAppFilterStructSites(ref dcSitesErrors, -2);
-                    foreach (string item in dcObj.Keys)
+                    foreach (string sKey in dcObj.Keys)
                     {
-                        string sKey = item;
                         if (dcSites.ContainsKey(sKey) == false)
                         {
                             dcSite = dcObj[sKey];
@@ -864,9 +860,8 @@ namespace Crawler
                     updateTextUrlBrowsed(nFormNumber.ToString() + " / Take error sites that are subdomains (-300)"); 
                     dcObj = null;
                     dcObj = DDAppFilterStructSites(ref dcSitesErrors, -300);
-                    foreach (string item in dcObj.Keys)
+                    foreach (string sKey in dcObj.Keys)
                     {
-                        string sKey = item;
                         if (dcSites.ContainsKey(sKey) == false)
                         {
                             dcSite = dcObj[sKey];
@@ -880,9 +875,8 @@ namespace Crawler
                 if (nCycleNo == 0)
                 {
                     updateTextUrlBrowsed(nFormNumber.ToString() + " / Update cycle no for all if is 0"); 
-                    foreach (string item in dcSites.Keys)
+                    foreach (string sKey in dcSites.Keys)
                     {
-                        string sKey = item;
                         dcSites[sKey].C = 0;
                     }
                 }
@@ -1039,7 +1033,7 @@ namespace Crawler
                 {
                     aLink = dcLinks[item];
                     sSite = "";
-                    sSite = aLink.O.ToString().Trim().ToLower().Replace("www.", ""); ;
+                    sSite = aLink.O.ToString().Trim().ToLower().Replace("www.", "");
                     if (!checkSiteInNotToBrowseList(sSite))
                     {
                         if (!dcSites.ContainsKey(sSite) &&
@@ -1465,8 +1459,8 @@ namespace Crawler
                                             {
                                                 ncCount++;
                                                 if (ncCount > 100) break;
-                                                if (recvData[ix] == (Char)0) break;
-                                                if ((recvData[ix] & (Char)0xc0) == (Char)0xc0)
+                                                if (recvData[ix] == 0) break;
+                                                if ((recvData[ix] & 0xc0) == 0xc0)
                                                 {
                                                     if (ix + 1 >= nReceived) break;
                                                     ix = Convert.ToInt16(recvData[(ix + 1)]);
@@ -1839,9 +1833,8 @@ namespace Crawler
 
                 updateTextUrlBrowsed("Sorted " + dcSitesSortedByIP.Count.ToString() + " remained " + dcSites.Count.ToString()); 
                 updateTextUrlBrowsed("Prepare the list of sites IPs"); 
-                foreach (string key1 in dcSites.Keys)
+                foreach (string sKey in dcSites.Keys)
                 {
-                    string sKey = key1;
                     string sIPAddress = "";
                     aSite = dcSites[sKey];
                     sIPAddress = aSite.I;
@@ -1875,9 +1868,8 @@ namespace Crawler
                 string myIP = "";
                 int nCount = 0;
                 updateTextUrlBrowsed("Group sites by IP"); 
-                foreach (string key1 in dcSites.Keys)
+                foreach (string sKey in dcSites.Keys)
                 {
-                    string sKey = key1;
                     aSite = dcSites[sKey];
                     dcSitesSortedByIP.Add(sKey, aSite);
                     if (aSite.I != "")
@@ -1936,9 +1928,8 @@ namespace Crawler
                         {
                             int i1 = 0;
 
-                            foreach (string key1 in dcIPSitesFirstQueue.Keys)
+                            foreach (string sKey in dcIPSitesFirstQueue.Keys)
                             {
-                                string sKey = key1;
                                 i1++;
                                 myIP = sKey;
                                 nCount = dcIPSitesFirstQueue[sKey];
@@ -1969,9 +1960,8 @@ namespace Crawler
                         }
                     }
                 }
-                foreach(string item in dcSitesSortedByIP.Keys)
+                foreach(string sKey in dcSitesSortedByIP.Keys)
                 {
-                    string sKey = item;
                     dcSitesSortedByIPOut.Add(sKey, dcSitesSortedByIP[sKey]);
                 }
                 DDAppWriteText(dcSitesSortedByIPOut, Utils.getFolderForFile("", "Sites") + "T_Sites_Sorted.txt");
