@@ -91,7 +91,7 @@ namespace Crawler.Tests
                 Assert.StartsWith("Messages Calculate Inbound Links|", dialogs.Seen[0]);
             }
             Assert.False(dialog._bCalculateIsRunning); // the scan can start again and the dialog close
-            Assert.True(Ctl<Button>(dialog, "buttonStartCalculate").Enabled);
+            Assert.True(Pump(() => Ctl<Button>(dialog, "buttonStartCalculate").Enabled, 10)); // posted by the scan thread
             dialog.Dispose();
         }
 

@@ -155,7 +155,10 @@ namespace Crawler.Tests
             {
                 foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
                 {
-                    Seen.Add(f.Text + "|" + Message(f));
+                    string message;
+                    try { message = Message(f); }
+                    catch (NullReferenceException) { continue; } // still being built on its own thread: next tick
+                    Seen.Add(f.Text + "|" + message);
                     f.Close();
                 }
             };
